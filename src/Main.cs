@@ -480,7 +480,7 @@ public class Main : MonoBehaviour {
 		if(IsEmpty()) { return; }
 		switch(menuStage) {
 		case "Workspace":
-		case "AddComponentMain":
+		case "AddComponent":
 		case "AddComponentCategory":
 		case "AddComponentSubCategory":
 			Save("Recovery");
