@@ -289,7 +289,7 @@ public static class Player {
 		main.CircuitInfoName = Label ("CircuitInfoName", Panel ("CircuitInfo"));
 		main.deleteCircuitNameText = Label ("deleteCircuitNameText", Panel ("DeleteCircuit"));
 		main.keepCircuitNameText = Label ("keepCircuitNameText", Panel ("KeepCircuit"));
-		Ui ("CircuitListContent", Panel ("LoadCircuit"));
+		Ui ("CircuitListContent", Panel ("LoadCircuit"), "CircuitList");
 
 		main.WorkspaceHeaderPortrait = Ui ("WorkspaceHeaderPortrait", Panel ("Workspace"), "WorkspaceHeaderPortrait");
 		main.WorkspaceHeaderLandscape = Ui ("WorkspaceHeaderLandscape", Panel ("Workspace"), "WorkspaceHeaderLandscape");

@@ -39,7 +39,7 @@ public abstract class Session : IDisposable {
 
 	//What each show printed
 	protected static string[] Shows (string output) {
-		return output.Split ("> show\n").Skip (1).Select (show => show.Split ("\n> ")[0]).ToArray ();
+		return output.Split ("> show\n").Skip (1).Select (show => show.Split ("\n> ")[0].TrimEnd ('\n')).ToArray ();
 	}
 
 	//What a show printed for that path, or null
