@@ -77,7 +77,7 @@ public static class Player {
 		string rest = line.Substring (command.Length).Trim ();
 		switch (command) {
 		case "press":
-			MethodInfo handler = typeof(Main).GetMethod (rest, BindingFlags.Instance | BindingFlags.Public);
+			MethodInfo handler = typeof(Main).GetMethod (rest, Type.EmptyTypes);
 			if (handler == null) {
 				Console.WriteLine ("no button calls " + rest);
 			} else {
@@ -94,7 +94,8 @@ public static class Player {
 			}
 			break;
 		case "item":
-			Transform item = GameObject.Find ("CircuitListContent").transform.Cast<Transform> ()
+			GameObject list = GameObject.Find ("CircuitListContent");
+			Transform item = list == null ? null : list.transform.Cast<Transform> ()
 				.FirstOrDefault (entry => entry.FindChild ("CircuitName").GetComponent<Text> ().text == rest);
 			if (item == null) {
 				Console.WriteLine ("no circuit list entry " + rest);
@@ -105,7 +106,9 @@ public static class Player {
 		case "tap":
 		case "drag":
 			Vector2[] ends = rest.Split (' ').Select (Where).ToArray ();
-			if (ends.Length == (command == "tap" ? 1 : 2)) {
+			if (ends.Length != (command == "tap" ? 1 : 2)) {
+				Console.WriteLine ("tap takes one place, drag two");
+			} else {
 				Stroke (ends.Length == 1 ? 0 : 10, ends.Take (1).ToArray (), ends.Skip (ends.Length - 1).ToArray ());
 			}
 			break;
