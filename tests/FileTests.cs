@@ -19,7 +19,7 @@ public class FileTests : Session {
 		foreach (string name in new[] { "Beta", "Alpha", "Recovery" }) {
 			Write (name, "[END]");
 		}
-		string output = Play ("press ButtonLoadCircuit\nshow\nitem Alpha\nshow\nback\nitem Recovery\nshow");
+		string output = Play ("press ButtonLoadCircuit\nshow\nitem Alpha\nshow\npress CircuitInfoBack\nitem Recovery\nshow\npress RecoveryBack\nshow\npress ButtonLoadCircuitBack\nshow");
 		Assert.Contains ("> press ButtonLoadCircuit\n[ad] an AdBuddiz ad would show here\n", output);
 		string[] shows = Shows (output);
 		string[] lines = shows[0].Split ('\n');
@@ -30,7 +30,7 @@ public class FileTests : Session {
 		Assert.Equal (new[] { "image CircuitItem", "image CircuitItem at (0, -160)", "image CircuitItem at (0, -80)" },
 			entries.Select (i => lines[i].Split (": ")[1]).OrderBy (entry => entry));
 		Assert.Equal ("text \"Alpha\"", Shown (shows[1], "Canvas/CircuitInfoPanel/CircuitInfoName"));
-		Assert.Equal ("Recovery", Panel (shows[2]));
+		Assert.Equal (new[] { "Recovery", "LoadCircuit", "Start" }, shows.Skip (2).Select (Panel));
 	}
 
 	[Fact]

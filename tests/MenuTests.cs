@@ -45,9 +45,19 @@ back
 show
 back
 show
+press ButtonHelp
+press ButtonHelpBack
+show
+press ButtonAbout
+press ButtonAboutBack
+show
+press ButtonNewCircuit
+press NewCircuitBack
+show
 back
 show");
-		Assert.Equal (new[] { "Start", "Start", "About", "Start", "CircuitInfo", "CircuitInfo", "LoadCircuit", "LoadCircuit", "Start", "AddComponent", "Workspace", "Start" },
+		Assert.Equal (new[] { "Start", "Start", "About", "Start", "CircuitInfo", "CircuitInfo", "LoadCircuit", "LoadCircuit", "Start", "AddComponent", "Workspace", "Start",
+			"Start", "Start", "Start" },
 			Shows (output).Select (Panel));
 		// The back key on Start quits, so the last show never runs
 		Assert.EndsWith ("> back\n", output);
