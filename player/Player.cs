@@ -157,7 +157,8 @@ public static class Player {
 			return new Vector2 (float.Parse (xy[0], CultureInfo.InvariantCulture), float.Parse (xy[1], CultureInfo.InvariantCulture));
 		}
 		string[] path = where.Split ('/');
-		Transform target = GameObject.Find (path[0]) == null ? null : GameObject.Find (path[0]).transform;
+		GameObject root = GameObject.Find (path[0]);
+		Transform target = root == null ? null : root.transform;
 		foreach (string name in path.Skip (1)) {
 			target = target == null ? null : target.FindChild (name);
 		}

@@ -96,9 +96,10 @@ namespace UnityEngine {
 		public static bool Raycast (Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) {
 			hitInfo = new RaycastHit ();
 			float nearest = maxDistance;
+			Vector3 unit = direction.normalized;
 			foreach (GameObject obj in Engine.scene.Where (obj => obj.activeInHierarchy)) {
 				BoxCollider box = obj.GetComponent<BoxCollider> ();
-				float distance = box == null ? -1 : box.Meet (origin, direction.normalized);
+				float distance = box == null ? -1 : box.Meet (origin, unit);
 				if (distance >= 0 && distance <= nearest) {
 					nearest = distance;
 					hitInfo.collider = box;
