@@ -418,6 +418,7 @@ public class Main : MonoBehaviour {
 			zoomLevel = Mathf.Max(4, zoomLevel);
 			zoomLevel = Mathf.Min(60, zoomLevel);
 			GetComponent<Camera>().orthographicSize = zoomLevel;
+			GameObject.Find("imgBackground").transform.localScale = new Vector3(4 / (5 / zoomLevel), 1 / (5 / zoomLevel), 1);
 		}
 
 		// DELETE

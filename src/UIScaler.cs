@@ -25,12 +25,12 @@ public class UIScaler : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		//Check if screen height has changed and call scalechange if it has
-		if (lastHeight != Screen.height) {
+		//Check if the larger screen dimension has changed and call scalechange if it has
+		if (lastHeight != Mathf.Max(Screen.height, Screen.width)) {
 			ScaleChange();
 		}
 		
 		//Update last height
-		lastHeight = Screen.height;
+		lastHeight = Mathf.Max(Screen.height, Screen.width);
 	}
 }

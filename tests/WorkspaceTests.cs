@@ -107,7 +107,7 @@ public class WorkspaceTests : Session {
 		Assert.Equal ("material WireActive at (-0.7, 1) scale (0.1, 1.4) rotation -90", Shown (shows[0], "Wire(Clone)/objLine0"));
 		Assert.Equal (new[] { "sprite HighConstant at (-1, 1)", "sprite Lightbulb at (4.3, 2)", "material WireActive at (0.3, 1) scale (0.1, 1.4) rotation -90" },
 			new[] { "Node0", "Node1", "Wire(Clone)/objLine0" }.Select (path => Shown (shows[1], path)));
-		Assert.Equal (new[] { "6 (4.8, 1.2)", "6 (4.8, 1.2)", "4 (3.2, 0.8)", "60 (48, 12)", "60 (48, 12)", "59 (48, 12)" },
+		Assert.Equal (new[] { "6 (4.8, 1.2)", "6 (4.8, 1.2)", "4 (3.2, 0.8)", "60 (48, 12)", "60 (48, 12)", "59 (47.2, 11.8)" },
 			shows.Select (show => show.Split ("camera size ")[1].Split ('\n')[0] + " " + Shown (show, "imgBackground").Split ("scale ")[1]));
 	}
 
