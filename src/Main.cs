@@ -372,11 +372,11 @@ public class Main : MonoBehaviour {
 				string strParentName = raycastHit.collider.transform.parent.name;
 				// An output can feed many inputs on many nodes, so every node is asked to drop any
 				// input that points at this node and output.
-				int strObjectOutput = int.Parse(raycastHit.collider.gameObject.name.Substring(9, raycastHit.collider.gameObject.name.Length - 9));
+				int intObjectOutput = int.Parse(raycastHit.collider.gameObject.name.Substring(9, raycastHit.collider.gameObject.name.Length - 9));
 
 				GameObject[] nodes = GameObject.FindGameObjectsWithTag("Node");
 				for(int i = 0; i < nodes.Length; i++) {
-					nodes[i].GetComponent<Node>().DisconnectOutput(strParentName, strObjectOutput);
+					nodes[i].GetComponent<Node>().DisconnectOutput(strParentName, intObjectOutput);
 				}
 			}
 		}
