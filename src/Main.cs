@@ -515,8 +515,7 @@ public class Main : MonoBehaviour {
 			outputFile.WriteLine("[NodeIndex]" + nodes[i].name.Substring(4, nodes[i].name.Length - 4));
 			outputFile.WriteLine("[NodePositionX]" + nodes[i].transform.position.x);
 			outputFile.WriteLine("[NodePositionY]" + nodes[i].transform.position.y);
-			// The type is stored as the enum's integer, so the numbers in Load's switch must stay
-			// in step with the enum's order.
+			// The type is stored as the enum's integer, which Load casts back to a NodeType.
 			outputFile.WriteLine("[NodeType]" + (int)nodes[i].GetComponent<Node>().Type);
 			
 			string nodeConnectionActive = string.Empty;
@@ -632,88 +631,87 @@ public class Main : MonoBehaviour {
 				if(temp_deleted) { continue; }
 				GameObject temp_node = null;
 				
-				// Type numbers are not in menu order (for example, 18 is the slowest clock). Saved
-				// files depend on these exact numbers.
-				switch(temp_type) {
-				case 00:
+				// Each saved type number is read back as its NodeType and matched to that prefab.
+				switch((NodeType)temp_type) {
+				case NodeType.AndGate:
 					temp_node = (GameObject) Instantiate(objAndGate, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 01:
+				case NodeType.OrGate:
 					temp_node = (GameObject) Instantiate(objOrGate, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 02:
+				case NodeType.NandGate:
 					temp_node = (GameObject) Instantiate(objNandGate, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 03:
+				case NodeType.NotGate:
 					temp_node = (GameObject) Instantiate(objNotGate, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 04:
+				case NodeType.NorGate:
 					temp_node = (GameObject) Instantiate(objNorGate, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 05:
+				case NodeType.XorGate:
 					temp_node = (GameObject) Instantiate(objXorGate, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 06:
+				case NodeType.XnorGate:
 					temp_node = (GameObject) Instantiate(objXnorGate, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 07:
+				case NodeType.BufferGate:
 					temp_node = (GameObject) Instantiate(objBufferGate, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 08:
+				case NodeType.Lightbulb:
 					temp_node = (GameObject) Instantiate(objLightbulb, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 09:
+				case NodeType.HighConstant:
 					temp_node = (GameObject) Instantiate(objHighConstant, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 10:
+				case NodeType.LowConstant:
 					temp_node = (GameObject) Instantiate(objLowConstant, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 11:
+				case NodeType.Button:
 					temp_node = (GameObject) Instantiate(objButton, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 12:
+				case NodeType.Clock05Herz:
 					temp_node = (GameObject) Instantiate(obj05HerzClock, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 13:
+				case NodeType.Clock1Herz:
 					temp_node = (GameObject) Instantiate(obj1HerzClock, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 14:
+				case NodeType.Clock2Herz:
 					temp_node = (GameObject) Instantiate(obj2HerzClock, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 15:
+				case NodeType.Clock5Herz:
 					temp_node = (GameObject) Instantiate(obj5HerzClock, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 16:
+				case NodeType.LCD:
 					temp_node = (GameObject) Instantiate(objLCD, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 17:
+				case NodeType.MemoryCell:
 					temp_node = (GameObject) Instantiate(objMemoryCell, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 18:
+				case NodeType.Clock02Herz:
 					temp_node = (GameObject) Instantiate(obj02HerzClock, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 19:
+				case NodeType.NORSRLatch:
 					temp_node = (GameObject) Instantiate(objNORSRLatch, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 20:
+				case NodeType.NANDSRLatch:
 					temp_node = (GameObject) Instantiate(objNANDSRLatch, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 21:
+				case NodeType.SRFlipFlop:
 					temp_node = (GameObject) Instantiate(objSRFlipFlop, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 22:
+				case NodeType.DFlipFlop:
 					temp_node = (GameObject) Instantiate(objDFlipFlop, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 23:
+				case NodeType.JKFlipFlop:
 					temp_node = (GameObject) Instantiate(objJKFlipFlop, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 24:
+				case NodeType.TFlipFlop:
 					temp_node = (GameObject) Instantiate(objTFlipFlop, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 25:
+				case NodeType.Multiplexer41:
 					temp_node = (GameObject) Instantiate(obj4To1Multiplexer, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
-				case 26:
+				case NodeType.Demultiplexer41:
 					temp_node = (GameObject) Instantiate(obj4To1Demultiplexer, new Vector3(temp_positionX, temp_positionY, 0), new Quaternion(0,0,0,0));
 					break;
 				}
