@@ -284,8 +284,8 @@ public class Main : MonoBehaviour {
 
 		// Raycast
 		if(menuStage == "Workspace") {
-			Vector3 worldSpace = Camera.main.ScreenToWorldPoint((Vector3)cursorPos);
-			Vector3 worldSpace2 = new Vector3(worldSpace.x, Camera.main.ScreenToWorldPoint((Vector3)cursorPos).y, 10);
+			Vector3 worldSpace = Camera.main.ScreenToWorldPoint(cursorPos);
+			Vector3 worldSpace2 = new Vector3(worldSpace.x, worldSpace.y, 10);
 			raycastHitLast = raycastHit;
 			raycastSuccess = Physics.Raycast(transform.position, worldSpace2, out raycastHit, 100);
 		}
@@ -440,7 +440,7 @@ public class Main : MonoBehaviour {
 
 		// MOVE EVERYTHING
 		if(cursorActive && menuStage == "Workspace") {
-			Vector3 cursorDelta = Camera.main.ScreenToWorldPoint((Vector3)cursorPos) - Camera.main.ScreenToWorldPoint((Vector3)cursorLastPos);
+			Vector3 cursorDelta = Camera.main.ScreenToWorldPoint(cursorPos) - Camera.main.ScreenToWorldPoint(cursorLastPos);
 
 			if(raycastSuccess) {
 				if(raycastHit.collider.transform.tag == "Node" && !nodeIsGrabbed && !areaIsGrabbed && !deleteMode) {
@@ -742,8 +742,7 @@ public class Main : MonoBehaviour {
 		
 		// Every node now exists, so each pending input can find its source node by name.
 		for(int i = 0; i < pendingConnections.Count; i++) {
-			PendingConnection connect = pendingConnections[i];
-			connect.ConnectNode.Connect(pendingConnections[i].InputSourceID, pendingConnections[i].InputSourceOutput, pendingConnections[i].InputIdx);
+			pendingConnections[i].ConnectNode.Connect(pendingConnections[i].InputSourceID, pendingConnections[i].InputSourceOutput, pendingConnections[i].InputIdx);
 		}
 	}
 

@@ -19,7 +19,7 @@ public class UIScaler : MonoBehaviour {
 		int height = Mathf.Max(Screen.height, Screen.width);
 		
 		//Find factor and set
-		GetComponent<CanvasScaler>().scaleFactor = (float)height / (float)909;
+		GetComponent<CanvasScaler>().scaleFactor = height / 909f;
 	
 	}
 	
